@@ -1,0 +1,8 @@
+namespace Eldanex.BLL
+{
+    public class descricao
+    {
+        public string mun;
+        public string cod;
+    }
+}
