@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Eldanex.TXT;
 using Eldanex.Entities;
 using System.Linq;
 
