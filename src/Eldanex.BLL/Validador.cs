@@ -578,11 +578,11 @@ namespace Eldanex.BLL
         /// </summary>
         private void MontaXML()
         {
-            string estrutura = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\EstruturaHierarquia.xml";
+            string estrutura = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "EstruturaHierarquia.xml");
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\EstruturaHierarquia.xml");
+            doc.Load(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "EstruturaHierarquia.xml"));
             XmlElement root = doc.DocumentElement;
             XmlNodeList registros = root.SelectNodes("registros")[0].SelectNodes("registro");
             RecordInfo r;
@@ -816,7 +816,7 @@ namespace Eldanex.BLL
             #region Montar namespace RecordInfo de Hierarquia
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\EstruturaHierarquia.xml");
+            doc.Load(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "EstruturaHierarquia.xml"));
             XmlElement root = doc.DocumentElement;
             XmlNodeList registros = root.SelectNodes("registros")[0].SelectNodes("registro");
             RecordInfoObrigatoriedade = new SortedList<string, RecordInfo>();
