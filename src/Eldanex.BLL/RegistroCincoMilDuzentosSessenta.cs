@@ -14,23 +14,11 @@ namespace Eldanex.BLL
                 "5260", null);
             else
             {
-                DateTime? DT_EMISSAO = null;
-                DateTime? DT_E = null;
-
                 if (registro[1].Length != 8)
                 {
                     addErro(_nLine,
                     string.Format(VALIDACAOOBRIGATORIEDADE, _nLine, "5260", "DT_EMISSAO"),
                     "5260", "DT_EMISSAO");
-                }
-                else
-                {
-                    string DDMMYYYY = registro[1].Substring(0, 2) + '/' + registro[1].Substring(2, 2) + '/' + registro[1].Substring(4, 4);
-                    DateTime processadorDeData;
-                    if (DateTime.TryParse(DDMMYYYY, out processadorDeData))
-                    {
-                        DT_EMISSAO = processadorDeData;
-                    }
                 }
                 if (registro[3].Length == 0)
                 {
@@ -44,15 +32,9 @@ namespace Eldanex.BLL
                     string.Format(VALIDACAOOBRIGATORIEDADE, _nLine, "5260", "DT_E"),
                     "5260", "DT_E");
                 }
-                else
-                {
-                    string DDMMYYYY = registro[4].Substring(0, 2) + '/' + registro[4].Substring(2, 2) + '/' + registro[4].Substring(4, 4);
-                    DateTime processadorDeData;
-                    if (DateTime.TryParse(DDMMYYYY, out processadorDeData))
-                    {
-                        DT_E = processadorDeData;
-                    }
-                }
+
+                DateTime? DT_EMISSAO = LerData(registro[1]);
+                DateTime? DT_E = LerData(registro[4]);
 
                 if (DT_EMISSAO == null)
                 {
@@ -67,6 +49,17 @@ namespace Eldanex.BLL
                     addErro(_nLine, "Data de Entrada não pode ser menor que a Data de Emissão !", "5260", "DT_EMISSAO");
                 }
             }
+        }
+
+        /// <summary>
+        /// Data DDMMYYYY lida na cultura corrente como DD/MM/YYYY; nula quando não tem 8 caracteres ou não é data
+        /// </summary>
+        private static DateTime? LerData(string DDMMYYYY)
+        {
+            DateTime processadorDeData;
+            if (DDMMYYYY.Length == 8 && DateTime.TryParse(DDMMYYYY.Substring(0, 2) + '/' + DDMMYYYY.Substring(2, 2) + '/' + DDMMYYYY.Substring(4, 4), out processadorDeData))
+                return processadorDeData;
+            return null;
         }
     }
 }
