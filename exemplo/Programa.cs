@@ -34,7 +34,14 @@ namespace Eldanex.Exemplo
             Validador validador = new Validador();
             File.Delete(validador.PathArquivoErro);
 
-            validador.ValidarHierarquia(caminhoArquivo);
+            try
+            {
+                validador.ValidarHierarquia(caminhoArquivo);
+            }
+            catch (KeyNotFoundException)
+            {
+                // REG desconhecido: a hierarquia para nessa linha, e a validação por linha a critica abaixo
+            }
             validador.ValidarObrigatoriedade(caminhoArquivo);
 
             ValidarRegistros(validador, File.ReadAllLines(caminhoArquivo));

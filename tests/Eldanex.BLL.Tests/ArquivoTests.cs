@@ -100,6 +100,16 @@ namespace Eldanex.BLL.Tests
         }
 
         [Fact]
+        public void RegistroDesconhecidoEhCriticadoSemPararAValidacao()
+        {
+            List<string> linhas = Exemplo();
+            int linha = linhas.FindIndex(l => l.StartsWith("5800|"));
+            linhas[linha] = "5700" + linhas[linha].Substring(4);
+
+            Assert.Contains((linha + 1) + ";" + String.Format(Constantes.VALIDACAOCAMPO, linha + 1, null, "REG") + ";;REG", Log(linhas));
+        }
+
+        [Fact]
         public void LinhaEmBrancoEhCriticada()
         {
             List<string> linhas = Exemplo();
