@@ -38,9 +38,9 @@ namespace Eldanex.Exemplo
             {
                 validador.ValidarHierarquia(caminhoArquivo);
             }
-            catch (KeyNotFoundException)
+            catch (Exception ex) when (ex is KeyNotFoundException || ex is ArgumentOutOfRangeException)
             {
-                // REG desconhecido: a hierarquia para nessa linha, e a validação por linha a critica abaixo
+                // REG desconhecido ou linha com menos de 4 caracteres: a hierarquia para nessa linha, e a validação por linha a critica abaixo
             }
             validador.ValidarObrigatoriedade(caminhoArquivo);
 

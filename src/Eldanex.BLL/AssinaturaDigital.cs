@@ -287,11 +287,12 @@ namespace Eldanex.Validadores.Base.Comum
             {
                 String texto = ext.Format(false);
                 if (!String.IsNullOrEmpty(texto))
-                    if (texto.Contains("2.16.76.1.3.3"))
+                    if (texto.Contains("2.16.76.1.3.3="))
                     {
                         int IndiceObjeto = texto.IndexOf("2.16.76.1.3.3=");
                         IndiceObjeto += 14;
                         int FimObjeto = texto.IndexOf(",", IndiceObjeto);
+                        if (FimObjeto < 0) FimObjeto = texto.Length;
                         String conteudo = texto.Substring(IndiceObjeto, FimObjeto - IndiceObjeto);
                         List<byte> bytes = new List<byte>();
                         foreach (string item in conteudo.Split(' '))
@@ -320,11 +321,12 @@ namespace Eldanex.Validadores.Base.Comum
             {
                 String texto = ext.Format(false);
                 if (!String.IsNullOrEmpty(texto))
-                    if (texto.Contains("2.16.76.1.3.1"))
+                    if (texto.Contains("2.16.76.1.3.1="))
                     {
                         int IndiceObjeto = texto.IndexOf("2.16.76.1.3.1=");
                         IndiceObjeto += 14;
                         int FimObjeto = texto.IndexOf(",", IndiceObjeto);
+                        if (FimObjeto < 0) FimObjeto = texto.Length;
                         String conteudo = texto.Substring(IndiceObjeto, FimObjeto - IndiceObjeto);
                         List<byte> bytes = new List<byte>();
                         string[] c = conteudo.Split(' ');

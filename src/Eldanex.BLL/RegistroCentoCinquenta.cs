@@ -62,7 +62,7 @@ namespace Eldanex.BLL
                 else
                 {
                     //Verifica se registro não tem código duplicado
-                    if (listaRegistro.Count(p => p.Split('|')[1].ToString().Equals(registro[1])) > 1)
+                    if (listaRegistro.Count(p => p.Split('|').Length > 1 && p.Split('|')[1].ToString().Equals(registro[1])) > 1)
                     {
                         addErro(_nLine, String.Format(VALIDACAOCAMPODESCRICAO, _nLine, "0150", "COD_PART", "Registro duplicado."), "0150", "COD_PART");
                     }
@@ -96,6 +96,7 @@ namespace Eldanex.BLL
             else
             if (registro[3].Length != 5)
             {
+                codIsExeeto = false;
                 addErro(_nLine, String.Format(VALIDACAOTAMANHOCAMPO, _nLine, "0150", "COD_PAIS"), "0150", "COD_PAIS");
             }
             else if (!validarCodigoPais(registro[3]))

@@ -70,7 +70,7 @@ namespace Eldanex.BLL
                     string.Format(VALIDACAOCAMPO, _nLine, "5440", "COD_MERC"), "5440", "COD_MERC");
                 else
                 {
-                    if (_listaRegistroTrezentos.Count(p => p.Split('|')[1].ToString().Equals(registro[2])) == 0)
+                    if (_listaRegistroTrezentos.Count(p => p.Split('|').Length > 1 && p.Split('|')[1].ToString().Equals(registro[2])) == 0)
                     {
                         addErro(_nLine, string.Format(VALIDACAOCAMPODESCRICAO, _nLine, "5440", "COD_MERC", "Código da Mercadoria não informado no registro 0300, campo 02"), "5440", "COD_MERC");
                     }

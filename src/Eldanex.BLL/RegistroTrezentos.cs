@@ -32,14 +32,14 @@ namespace Eldanex.BLL
             {
                 addErro(_nLine, String.Format(VALIDACAOCAMPO, _nLine, "0300", "COD_MERC"), "0300", "COD_MERC");
             }
-            else if (listaRegistro.Count(p => p.Split('|')[1].Equals(registro[1])) > 1)
+            else if (listaRegistro.Count(p => p.Split('|').Length > 1 && p.Split('|')[1].Equals(registro[1])) > 1)
             {
                 addErro(_nLine, String.Format(VALIDACAOCAMPODUPLICADO, _nLine, "0300", "COD_MERC"), "0300", "COD_MERC");
             }
             #endregion
 
             #region Validações para o campo COD_NCM
-            if (!registro[2].Trim().Equals("") && listaRegistro.Count(p => p.Split('|')[2].Trim().Equals(registro[2].Trim())) > 1)
+            if (!registro[2].Trim().Equals("") && listaRegistro.Count(p => p.Split('|').Length > 2 && p.Split('|')[2].Trim().Equals(registro[2].Trim())) > 1)
             {
                 addErro(_nLine, String.Format(VALIDACAOCAMPODUPLICADO, _nLine, "0300", "COD_NCM"), "0300", "COD_NCM");
             }

@@ -624,7 +624,7 @@ namespace Eldanex.BLL
         /// <param name="pathArquivo">String</param>
         private void MontaTXT(string pathArquivo)
         {
-            StreamReader file = new StreamReader(pathArquivo);
+            using StreamReader file = new StreamReader(pathArquivo);
             string line = file.ReadLine();
             Records = new List<RecordData>();
             int linhaAtual = 1;
@@ -1241,6 +1241,7 @@ namespace Eldanex.BLL
                 case "5480":
                     validadorRegistro = new RegistroCincoMilQuatrocentosOitenta();
                     contador5480++;
+                    totalRegistros++;
                     break;
                 default:
                     addErro(_nline, String.Format(VALIDACAOCAMPO, _nline, null, "REG"), null, "REG");

@@ -18,7 +18,7 @@ namespace Eldanex.BLL
 
             if (registro.Length != 8)
             {
-                addErro(_nLine, String.Format(VALIDACAOTAMANHOCAMPO, _nLine, "5640", null), "5640");
+                addErro(_nLine, String.Format(VALIDACAONUMEROCAMPOS, _nLine, "5640"), "5640");
                 return;
             }
 
@@ -39,7 +39,7 @@ namespace Eldanex.BLL
                 addErro(_nLine, String.Format(VALIDACAOCAMPO, _nLine, "5640", "COD_MERC"), "5640", "COD_MERC");
             else
             {
-                if (_listaRegistroTrezentos.Where(p => p.Split('|')[1].ToString().Equals(registro[2])).Count() == 0)
+                if (_listaRegistroTrezentos.Where(p => p.Split('|').Length > 1 && p.Split('|')[1].ToString().Equals(registro[2])).Count() == 0)
                     addErro(_nLine, string.Format(VALIDACAOCAMPODESCRICAO, _nLine, "5640", "COD_MERC",
                         "Código da Mercadoria não foi informado no registro 0300, campo 02"), "5640", "COD_MERC");
             }

@@ -36,9 +36,9 @@ namespace Eldanex.BLL
             String _strRegex = "^(\\d{" + registro[1].Length + "})$";
             Regex re = new Regex(_strRegex);
             if (!(re.IsMatch(registro[1])))
-                addErro(_nLine, string.Format(VALIDACAOTIPOCAMPO, _nLine, "9990", "QTD_LIN_9", "Numérico"), "9990", "QTD_LIN_C");
+                addErro(_nLine, string.Format(VALIDACAOTIPOCAMPO, _nLine, "9990", "QTD_LIN_9", "Numérico"), "9990", "QTD_LIN_9");
             else if (!(Int32.Parse(registro[1]) == TotalBloco9))
-                addErro(_nLine, "Erro de validação para o  bloco 9. O registro  9990  é obrigatório e deve informar exatatamente o mesmo número de linhas constantes do bloco 9.", "9990", "QTD_ LIN_C");
+                addErro(_nLine, "Erro de validação para o  bloco 9. O registro  9990  é obrigatório e deve informar exatatamente o mesmo número de linhas constantes do bloco 9.", "9990", "QTD_LIN_9");
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for an ICP-Brasil certificate authority, so that signing can be tried and tested here. Each
 // instance makes a test root authority with a name of its own (.NET caches revocation lists by issuer and
-// address), issues certificates with their keys carrying the ICP-Brasil policy OID it is given, puts the
+// address), issues certificates with their keys carrying the ICP-Brasil policy OID it is given and, as real
+// ones do, the holder's CNPJ (e-CNPJ) or birth date and CPF (e-CPF) as an other name, puts the
 // root into the current user's Root store and the certificates into the current user's My store, and
 // serves its revocation list on http://127.0.0.1:PORTA/ until disposed, when it removes what it installed.
 using System;
@@ -9,6 +10,7 @@ using System.Formats.Asn1;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace Eldanex.Stubs
@@ -16,6 +18,8 @@ namespace Eldanex.Stubs
     public sealed class AutoridadeCertificadora : IDisposable
     {
         public const string PoliticaA1 = "2.16.76.1.2.1.1";
+        public const string OutroNomeCpf = "2.16.76.1.3.1";
+        public const string OutroNomeCnpj = "2.16.76.1.3.3";
 
         private readonly X509Certificate2 raiz;
         private readonly string enderecoLista;
@@ -44,9 +48,10 @@ namespace Eldanex.Stubs
         }
 
         /// <summary>
-        /// Emite um certificado com chave para assinatura, com a política ICP-Brasil informada
+        /// Emite um certificado com chave para assinatura, com a política ICP-Brasil informada e, no nome alternativo,
+        /// o CNPJ do titular (e-CNPJ) ou a data de nascimento e o CPF (e-CPF)
         /// </summary>
-        public X509Certificate2 Emitir(string politica)
+        public X509Certificate2 Emitir(string politica, string outroNome = OutroNomeCnpj)
         {
             RSA chave = RSA.Create(2048);
             CertificateRequest pedido = new CertificateRequest("CN=PRODUTOR RURAL DE TESTE, OU=" + politica + ", O=ICP-Brasil", chave, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
@@ -60,6 +65,16 @@ namespace Eldanex.Stubs
             using (politicas.PushSequence())
                 politicas.WriteObjectIdentifier(politica);
             pedido.CertificateExtensions.Add(new X509Extension("2.5.29.32", politicas.Encode(), false));
+
+            AsnWriter nomeAlternativo = new AsnWriter(AsnEncodingRules.DER);
+            using (nomeAlternativo.PushSequence())
+            using (nomeAlternativo.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true)))
+            {
+                nomeAlternativo.WriteObjectIdentifier(outroNome);
+                using (nomeAlternativo.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true)))
+                    nomeAlternativo.WriteOctetString(Encoding.ASCII.GetBytes(outroNome == OutroNomeCpf ? "0101198012345678909" : "11222333000181"));
+            }
+            pedido.CertificateExtensions.Add(new X509Extension("2.5.29.17", nomeAlternativo.Encode(), false));
 
             byte[] serie = RandomNumberGenerator.GetBytes(16);
             serie[0] &= 0x7F;

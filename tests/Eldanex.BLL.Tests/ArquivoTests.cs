@@ -27,6 +27,7 @@ namespace Eldanex.BLL.Tests
             string arquivo = Path.GetTempFileName();
             File.WriteAllLines(arquivo, linhas);
             int codigo = Programa.Main(new[] { "validar", arquivo });
+            File.Open(arquivo, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             File.Delete(arquivo);
 
             List<string> log = File.ReadAllLines(new Validador().PathArquivoErro).ToList();
@@ -106,6 +107,9 @@ namespace Eldanex.BLL.Tests
             int linha = linhas.FindIndex(l => l.StartsWith("5800|"));
             linhas[linha] = "5700" + linhas[linha].Substring(4);
 
+            Assert.Contains((linha + 1) + ";" + String.Format(Constantes.VALIDACAOCAMPO, linha + 1, null, "REG") + ";;REG", Log(linhas));
+
+            linhas[linha] = "57";
             Assert.Contains((linha + 1) + ";" + String.Format(Constantes.VALIDACAOCAMPO, linha + 1, null, "REG") + ";;REG", Log(linhas));
         }
 

@@ -22,6 +22,7 @@ namespace Eldanex.BLL.Tests
     {
         public readonly AutoridadeCertificadora Autoridade;
         public readonly X509Certificate2 A1;
+        public readonly X509Certificate2 ECpf;
         public readonly X509Certificate2 Revogado;
 
         public AutoridadeFixture()
@@ -33,9 +34,11 @@ namespace Eldanex.BLL.Tests
 
             Autoridade = new AutoridadeCertificadora(numero);
             A1 = Autoridade.Emitir(AutoridadeCertificadora.PoliticaA1);
+            ECpf = Autoridade.Emitir(AutoridadeCertificadora.PoliticaA1, AutoridadeCertificadora.OutroNomeCpf);
             Revogado = Autoridade.Emitir(AutoridadeCertificadora.PoliticaA1);
             Autoridade.Revogar(Revogado);
             Autoridade.Instalar(A1);
+            Autoridade.Instalar(ECpf);
         }
 
         public void Dispose()
@@ -65,11 +68,24 @@ namespace Eldanex.BLL.Tests
             Console.SetIn(new StringReader(resposta + "\n"));
         }
 
+        /// <summary>
+        /// Responde ao seletor com o número do certificado na lista que ele mostra
+        /// </summary>
+        private static void Escolher(X509Certificate2 certificado)
+        {
+            using (X509Store loja = new X509Store())
+            {
+                loja.Open(OpenFlags.OpenExistingOnly);
+                X509Certificate2Collection lista = loja.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, true);
+                Responder((lista.Cast<X509Certificate2>().ToList().FindIndex(c => c.Thumbprint == certificado.Thumbprint) + 1).ToString());
+            }
+        }
+
         [Fact]
         public void AssinarPeloSeletorGravaAssinaturaDestacadaEZip()
         {
             AssinaturaDigital assinatura = new AssinaturaDigital();
-            Responder("1");
+            Escolher(fixture.A1);
 
             Assert.Empty(assinatura.Assinar(RegistrosTests.Exemplo));
 
@@ -82,6 +98,9 @@ namespace Eldanex.BLL.Tests
             Assert.Contains(cms.SignerInfos[0].SignedAttributes.Cast<CryptographicAttributeObject>(), a => a.Oid.Value == "1.2.840.113549.1.9.5");
             using (ZipArchive arquivo = ZipFile.OpenRead(zip))
                 Assert.Equal(new[] { "ecredrural-exemplo.txt", "ecredrural-exemplo.p7s" }, arquivo.Entries.Select(e => e.FullName));
+
+            Escolher(fixture.ECpf);
+            Assert.Empty(new AssinaturaDigital().Assinar(RegistrosTests.Exemplo));
             File.Delete(p7s);
             File.Delete(zip);
         }
@@ -160,7 +179,7 @@ namespace Eldanex.BLL.Tests
         public void SelecionarX509GuardaOCertificadoEscolhido()
         {
             AssinaturaDigital assinatura = new AssinaturaDigital();
-            Responder("1");
+            Escolher(fixture.A1);
 
             assinatura.SelecionarX509();
 

@@ -43,6 +43,11 @@ namespace Eldanex.BLL.Tests
             return String.Format(Constantes.VALIDACAOCAMPODESCRICAO, linha, registro, campo, descricao);
         }
 
+        private static string NumeroCampos(int linha, string registro)
+        {
+            return String.Format(Constantes.VALIDACAONUMEROCAMPOS, linha, registro);
+        }
+
         private static string Duplicado(int linha, string registro, string campo)
         {
             return String.Format(Constantes.VALIDACAOCAMPODUPLICADO, linha, registro, campo);
@@ -93,6 +98,35 @@ namespace Eldanex.BLL.Tests
                 Duplicado(2, "0300", "COD_MERC"),
                 Duplicado(3, "0300", "COD_NCM")
             }, Erros("0300|1|10019900", "0300|1|10019100", "0300|2|10019900", "0300|3|", "0300|4|"));
+        }
+
+        [Fact]
+        public void RegistroIncompletoEhCriticadoSemPararOsSeguintes()
+        {
+            Assert.Equal(new[]
+            {
+                NumeroCampos(2, "0150"),
+                NumeroCampos(4, "0300"),
+                NumeroCampos(6, "5200"),
+                NumeroCampos(10, "5400"),
+                NumeroCampos(14, "5600")
+            }, Erros(Reg0000,
+                     "0150",
+                     Reg0150,
+                     "0300",
+                     "0300|1|10019900",
+                     "5200|0|05012025",
+                     "5200|0|05012025|01|001|123|1|10012025|1000,00|1000,00|180,00|",
+                     "5200|0|05012025|31|001|201|1|10012025|1000,00|0,00|0,00|" + ChaveA,
+                     "5220|1101|1|10,00|1000,00|1000,00|18,00",
+                     "5400|15012025",
+                     "5400|15012025|01|001|456|1|20012025|500,00|500,00|90,00|",
+                     "5400|15012025|31|001|301|1|20012025|500,00|0,00|0,00|" + ChaveB,
+                     "5440|5101|1|5,00|500,00|500,00|18,00|90,00",
+                     "5600|25012025",
+                     "5600|25012025|01|001|789|1|300,00|300,00|54,00|",
+                     "5600|25012025|31|001|401|1|300,00|0,00|0,00|" + ChaveC,
+                     "5640|5102|1|3,00|300,00|300,00|18,00|54,00"));
         }
 
         [Fact]

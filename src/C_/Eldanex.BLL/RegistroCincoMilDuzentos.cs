@@ -128,7 +128,7 @@ namespace Eldanex.BLL
                             DateTime dtPropriedade = DateTime.MinValue;
 
                             // Campo 03 - Verifica se o mês/ano da Data de Emissão é menor ou igual ao Periodo do Reg0000
-                            if (!String.IsNullOrEmpty(Periodo0000))
+                            if (validarDataMMYYYY(Periodo0000))
                             {
                                 if (validarDataMMYYYY(Periodo0000))
                                 {
@@ -249,7 +249,7 @@ namespace Eldanex.BLL
                                 _nLine, Constantes.Reg5200, "COD_REMETENTE"), Constantes.Reg5200,
                             "COD_REMETENTE");
                     }
-                    else if ((from p in _listaRegistroCentoCinquenta where (p.Split(Constantes.Pipe)[1].ToString().Equals(registro[6])) select p).Count() == 0)
+                    else if ((from p in _listaRegistroCentoCinquenta where (p.Split(Constantes.Pipe).Length > 1 && p.Split(Constantes.Pipe)[1].ToString().Equals(registro[6])) select p).Count() == 0)
                     {
                         addErro(_nLine,
                             string.Format(Constantes.VALIDACAOCAMPODESCRICAO,
@@ -292,7 +292,7 @@ namespace Eldanex.BLL
                         else
                         {
                             DateTime dtEntrada = new DateTime(Convert.ToInt32(registro[7].Substring(4, 4)), Convert.ToInt32(registro[7].Substring(2, 2)), Convert.ToInt32(registro[7].Substring(0, 2)));
-                            DateTime dtEmissao = DateTime.MaxValue;
+                            DateTime dtEmissao = DateTime.MinValue;
                             if (validarDataDDMMYYYY(registro[2]))
                             {
                                 dtEmissao = new DateTime(Convert.ToInt32(registro[2].Substring(4, 4)), Convert.ToInt32(registro[2].Substring(2, 2)), Convert.ToInt32(registro[2].Substring(0, 2)));
@@ -312,7 +312,7 @@ namespace Eldanex.BLL
 
                             DateTime dtPropriedade = DateTime.MinValue;
 
-                            if (!String.IsNullOrEmpty(Periodo0000))
+                            if (validarDataMMYYYY(Periodo0000))
                             {
                                 if (validarDataMMYYYY(Periodo0000))
                                 {
@@ -442,7 +442,7 @@ namespace Eldanex.BLL
                             "CHAVE_ACESSO");
                     else
                     {
-                        if((from p in _listaRegistroDuzentosQuatrocentosSeiscentos where (p.Split(Constantes.Pipe)[11].ToString().Equals(registro[11])) select p).Count() > 1)
+                        if((from p in _listaRegistroDuzentosQuatrocentosSeiscentos where (p.Split(Constantes.Pipe).Length > 11 && p.Split(Constantes.Pipe)[11].ToString().Equals(registro[11])) select p).Count() > 1)
                         {
                             addErro(_nLine,
                                 String.Format(Constantes.VALIDACAOCAMPODUPLICADO,
@@ -468,7 +468,7 @@ namespace Eldanex.BLL
                 #region UNICIDADE SER + NUM_DOC + COD_REMETENTE
                 if (!registro[3].Equals("31") && !registro[3].Equals("32"))
                 {
-                    if ((from p in _listaRegistroDuzentosQuatrocentosSeiscentos where (p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[5].Trim()) && p.Split(Constantes.Pipe)[6].ToString().Trim().Equals(registro[6].Trim())) select p).Count() > 1)
+                    if ((from p in _listaRegistroDuzentosQuatrocentosSeiscentos where (p.Split(Constantes.Pipe).Length > 6 && p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[5].Trim()) && p.Split(Constantes.Pipe)[6].ToString().Trim().Equals(registro[6].Trim())) select p).Count() > 1)
                     {
                         addErro(_nLine,
                             String.Format(Constantes.VALIDACAOCAMPODUPLICADO,

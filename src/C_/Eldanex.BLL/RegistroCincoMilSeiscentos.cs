@@ -225,7 +225,7 @@ namespace Eldanex.BLL
                             String.Format(Constantes.VALIDACAOCAMPO,
                                 _nLine, Constantes.Reg5600, "COD_EMITENTE"), Constantes.Reg5600,
                             "COD_EMITENTE");
-                    else if ((from p in _listaRegistroCentoCinquenta where (p.Split(Constantes.Pipe)[1].ToString().Equals(registro[5])) select p).Count() == 0)
+                    else if ((from p in _listaRegistroCentoCinquenta where (p.Split(Constantes.Pipe).Length > 1 && p.Split(Constantes.Pipe)[1].ToString().Equals(registro[5])) select p).Count() == 0)
                     {
                         addErro(_nLine,
                             String.Format(Constantes.VALIDACAOCAMPODESCRICAO,
@@ -323,7 +323,7 @@ namespace Eldanex.BLL
                             String.Format(Constantes.VALIDACAOCAMPO,
                                 _nLine, Constantes.Reg5600, "CHAVE_ACESSO"), Constantes.Reg5600,
                             "CHAVE_ACESSO");
-                    else if (!((from p in _listaRegistroCincoMilDuzentos where (p.Split(Constantes.Pipe)[11].ToString().Equals(registro[9])) select p).Count() <= 1 && (from p in _listaRegistroCincoMilQuatrocentos where (p.Split(Constantes.Pipe)[10].ToString().Equals(registro[9])) select p).Count() <= 1 && (from p in _listaRegistroCincoMilSeiscentos where (p.Split(Constantes.Pipe)[9].ToString().Equals(registro[9])) select p).Count() <= 1))
+                    else if (!((from p in _listaRegistroCincoMilDuzentos where (p.Split(Constantes.Pipe).Length > 11 && p.Split(Constantes.Pipe)[11].ToString().Equals(registro[9])) select p).Count() <= 1 && (from p in _listaRegistroCincoMilQuatrocentos where (p.Split(Constantes.Pipe).Length > 10 && p.Split(Constantes.Pipe)[10].ToString().Equals(registro[9])) select p).Count() <= 1 && (from p in _listaRegistroCincoMilSeiscentos where (p.Split(Constantes.Pipe).Length > 9 && p.Split(Constantes.Pipe)[9].ToString().Equals(registro[9])) select p).Count() <= 1))
                     {
                         addErro(_nLine,
                             String.Format(Constantes.VALIDACAOCAMPODUPLICADO,
@@ -347,7 +347,7 @@ namespace Eldanex.BLL
                 #region UNICIDADE SER + NUM_DOC + COD_REMETENTE
                 if (registro[2].Trim() != "31" && registro[2].Trim() != "32")
                 {
-                    if (!((from p in _listaRegistroCincoMilDuzentos where (p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[3].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[6].ToString().Trim().Equals(registro[5].Trim())) select p).Count() <= 1 && (from p in _listaRegistroCincoMilQuatrocentos where (p.Split(Constantes.Pipe)[3].ToString().Trim().Equals(registro[3].Trim()) && p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[5].Trim())) select p).Count() <= 1 && (from p in _listaRegistroCincoMilSeiscentos where (p.Split(Constantes.Pipe)[3].Trim().ToString().Equals(registro[3].Trim()) && p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[5].Trim())) select p).Count() <= 1))
+                    if (!((from p in _listaRegistroCincoMilDuzentos where (p.Split(Constantes.Pipe).Length > 6 && p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[3].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[6].ToString().Trim().Equals(registro[5].Trim())) select p).Count() <= 1 && (from p in _listaRegistroCincoMilQuatrocentos where (p.Split(Constantes.Pipe).Length > 5 && p.Split(Constantes.Pipe)[3].ToString().Trim().Equals(registro[3].Trim()) && p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[5].Trim())) select p).Count() <= 1 && (from p in _listaRegistroCincoMilSeiscentos where (p.Split(Constantes.Pipe).Length > 5 && p.Split(Constantes.Pipe)[3].Trim().ToString().Equals(registro[3].Trim()) && p.Split(Constantes.Pipe)[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split(Constantes.Pipe)[5].ToString().Trim().Equals(registro[5].Trim())) select p).Count() <= 1))
                     {
                         addErro(_nLine,
                         String.Format(Constantes.VALIDACAOCAMPODUPLICADO,

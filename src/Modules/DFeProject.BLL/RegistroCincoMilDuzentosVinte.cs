@@ -91,7 +91,7 @@ namespace Eldanex.BLL
                         else if (!validarNumero(registro[2]))
                             addErro(_nLine, string.Format(VALIDACAOCAMPO, _nLine, GlobalFields.TDReg5220, "COD_MERC"), GlobalFields.TDReg5220, "COD_MERC");
                         else
-                            if (_listaRegistroTrezentos.Count(p => p.Split('|')[1].ToString().Equals(registro[2])) == 0)
+                            if (_listaRegistroTrezentos.Count(p => p.Split('|').Length > 1 && p.Split('|')[1].ToString().Equals(registro[2])) == 0)
                             addErro(_nLine,
                             string.Format(VALIDACAOCAMPODESCRICAO,
                                           _nLine,

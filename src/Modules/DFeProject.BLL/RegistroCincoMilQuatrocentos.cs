@@ -111,19 +111,19 @@ namespace Eldanex.BLL
                     if (!validarNumero(registro[5]))
                         addErro(_nLine, string.Format(VALIDACAOCAMPO, _nLine, GlobalFields.TDReg5400, "COD_DESTINATARIO"), GlobalFields.TDReg5400, "COD_DESTINATARIO");
                     else
-                        if (_listaRegistroCentoCinquenta.Count(p => p.Split('|')[1].ToString().Equals(registro[5])) == 0)
+                        if (_listaRegistroCentoCinquenta.Count(p => p.Split('|').Length > 1 && p.Split('|')[1].ToString().Equals(registro[5])) == 0)
                             addErro(_nLine, string.Format(VALIDACAOCAMPODESCRICAO, _nLine, GlobalFields.TDReg5400, "COD_DESTINATARIO", "Código do Destinatário não informado no registro 0150, campo 02.")
                             , GlobalFields.TDReg5400, "COD_DESTINATARIO");
-                }
-                if (registro[6].Length != 8)
-                {                    
-                    addErro(_nLine, string.Format(VALIDACAOTAMANHOCAMPO, _nLine, GlobalFields.TDReg5400, "DT_S"), GlobalFields.TDReg5400, "DT_S");
                 }
                 if (registro[6].Trim().Equals(""))
                 {
                     addErro(_nLine, string.Format(VALIDACAOOBRIGATORIEDADE, _nLine, GlobalFields.TDReg5400, "DT_S"), GlobalFields.TDReg5400, "DT_S");
                 }
-                
+                else if (registro[6].Length != 8)
+                {                    
+                    addErro(_nLine, string.Format(VALIDACAOTAMANHOCAMPO, _nLine, GlobalFields.TDReg5400, "DT_S"), GlobalFields.TDReg5400, "DT_S");
+                }
+                else
                     if (!validarDataDDMMYYYY(registro[6]))
                     {
                         addErro(_nLine, string.Format(VALIDACAOCAMPO, _nLine, GlobalFields.TDReg5400, "DT_S"), GlobalFields.TDReg5400, "DT_S");
@@ -191,8 +191,8 @@ namespace Eldanex.BLL
                             if (!validarChaveAcesso(registro[10]))
                                 addErro(_nLine, string.Format(VALIDACAOCAMPO, _nLine, GlobalFields.TDReg5400, "CHAVE_ACESSO"), GlobalFields.TDReg5400, "CHAVE_ACESSO");
                             else
-                                if (_listaRegistroCincoMilDuzentos.Count(p => p.Split('|')[11].ToString().Equals(registro[10])) > 1 ||
-                                    _listaRegistroCincoMilQuatrocentos.Count(p => p.Split('|')[10].ToString().Equals(registro[10])) > 1)
+                                if (_listaRegistroCincoMilDuzentos.Count(p => p.Split('|').Length > 11 && p.Split('|')[11].ToString().Equals(registro[10])) > 1 ||
+                                    _listaRegistroCincoMilQuatrocentos.Count(p => p.Split('|').Length > 10 && p.Split('|')[10].ToString().Equals(registro[10])) > 1)
                                     addErro(_nLine, string.Format(VALIDACAOCAMPODUPLICADO, _nLine, GlobalFields.TDReg5400, "CHAVE_ACESSO"), GlobalFields.TDReg5400, "CHAVE_ACESSO");
                 }
                 else
@@ -207,8 +207,8 @@ namespace Eldanex.BLL
                                       , GlobalFields.TDReg5400, "CHAVE_ACESSO");
 
                     if (registro[2].Trim() != "31" && registro[2].Trim() != "32")
-                        if (_listaRegistroCincoMilDuzentos.Count(p => p.Split('|')[4].ToString().Trim().Equals(registro[3].Trim()) && p.Split('|')[5].ToString().Trim().Equals(registro[4].Trim()) && p.Split('|')[6].ToString().Trim().Equals(registro[5].Trim())) > 1 ||
-                            _listaRegistroCincoMilQuatrocentos.Count(p => p.Split('|')[3].ToString().Trim().Equals(registro[3].Trim()) && p.Split('|')[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split('|')[5].ToString().Trim().Equals(registro[5].Trim())) > 1)
+                        if (_listaRegistroCincoMilDuzentos.Count(p => p.Split('|').Length > 6 && p.Split('|')[4].ToString().Trim().Equals(registro[3].Trim()) && p.Split('|')[5].ToString().Trim().Equals(registro[4].Trim()) && p.Split('|')[6].ToString().Trim().Equals(registro[5].Trim())) > 1 ||
+                            _listaRegistroCincoMilQuatrocentos.Count(p => p.Split('|').Length > 5 && p.Split('|')[3].ToString().Trim().Equals(registro[3].Trim()) && p.Split('|')[4].ToString().Trim().Equals(registro[4].Trim()) && p.Split('|')[5].ToString().Trim().Equals(registro[5].Trim())) > 1)
                             addErro(_nLine, string.Format(VALIDACAOCAMPODUPLICADO, _nLine, GlobalFields.TDReg5400, "Ser/Num_Doc/Cod_Remetente."), GlobalFields.TDReg5400, "SER, NUM_DOC e COD_REMETENTE");
 
                 }
