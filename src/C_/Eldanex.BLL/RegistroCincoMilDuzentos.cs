@@ -130,10 +130,7 @@ namespace Eldanex.BLL
                             // Campo 03 - Verifica se o mês/ano da Data de Emissão é menor ou igual ao Periodo do Reg0000
                             if (validarDataMMYYYY(Periodo0000))
                             {
-                                if (validarDataMMYYYY(Periodo0000))
-                                {
-                                    dtPropriedade = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
-                                }
+                                dtPropriedade = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
                                 if (DateTime.Compare(new DateTime(dtEmissao.Year, dtEmissao.Month, 1), dtPropriedade) > 0)
                                 {
                                     addErro(_nLine,
@@ -314,10 +311,7 @@ namespace Eldanex.BLL
 
                             if (validarDataMMYYYY(Periodo0000))
                             {
-                                if (validarDataMMYYYY(Periodo0000))
-                                {
-                                    dtPropriedade = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
-                                }
+                                dtPropriedade = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
 
                                 DateTime dtPropriedade2 = DateTime.MinValue;
 
