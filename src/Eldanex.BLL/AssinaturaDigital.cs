@@ -84,7 +84,7 @@ namespace Eldanex.Validadores.Base.Comum
 
             X509Certificate2Collection colecaoCertificados = loja.Certificates;
             X509Certificate2Collection colecaoCertificadosFiltrados =
-                (X509Certificate2Collection)colecaoCertificados.Find(_findType, _valueType, _validOnly);
+                colecaoCertificados.Find(_findType, _valueType, _validOnly);
 
             X509Certificate2Collection certificados =
                 X509Certificate2UI.SelectFromCollection(colecaoCertificadosFiltrados, _titulo, _mensagem, _selecionFlag);
@@ -196,9 +196,9 @@ namespace Eldanex.Validadores.Base.Comum
         {
             X509Store openStore = new X509Store();
             openStore.Open(OpenFlags.OpenExistingOnly);
-            X509Certificate2Collection fcollection = (X509Certificate2Collection)openStore.Certificates;
+            X509Certificate2Collection fcollection = openStore.Certificates;
 
-            X509Certificate2Collection scollection = (X509Certificate2Collection)fcollection.Find(X509FindType.FindByTimeValid, DateTime.Now, true);
+            X509Certificate2Collection scollection = fcollection.Find(X509FindType.FindByTimeValid, DateTime.Now, true);
             X509Certificate2Collection sel = X509Certificate2UI.SelectFromCollection(scollection, "SYMELIX - e-CredRural - Validador/Transmissor", "Selecione seu certificado digital (A3) para assinar o arquivo", X509SelectionFlag.MultiSelection);
             if (sel.Count > 0) X509 = sel[0];
         }
@@ -261,8 +261,6 @@ namespace Eldanex.Validadores.Base.Comum
         /*Método para converter Byte para Arquivo*/
         public void writeByteArrayToFile(byte[] buff, String _fileName)
         {
-            string nomeArquivo = System.IO.Path.GetFileName(_fileName);
-
             string tmpFile = CaminhoDoArquivoAssinado(_fileName);
 
             System.IO.File.WriteAllBytes(tmpFile, buff ?? new byte[0]);

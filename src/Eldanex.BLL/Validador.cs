@@ -582,7 +582,7 @@ namespace Eldanex.BLL
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "EstruturaHierarquia.xml"));
+            doc.Load(estrutura);
             XmlElement root = doc.DocumentElement;
             XmlNodeList registros = root.SelectNodes("registros")[0].SelectNodes("registro");
             RecordInfo r;
@@ -828,7 +828,6 @@ namespace Eldanex.BLL
             }
             #endregion
 
-            Regex regEx;
             MatchCollection matches = null, matches0001 = null;
             string expRegular;
 
