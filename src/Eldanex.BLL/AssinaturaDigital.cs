@@ -51,7 +51,7 @@ namespace Eldanex.Validadores.Base.Comum
             List<string> erroList = new List<string>();
             try
             {
-                byte[] digitalizada = AssinarComValorAssinatura(File.ReadAllBytes(caminhoArquivo), true,
+                byte[] assinatura = AssinarComValorAssinatura(File.ReadAllBytes(caminhoArquivo), true,
                                                                  SelecionarCertificado("SYMELIX - e-CredRural - Validador/Transmissor",
                                                                                        "Selecione seu certificado digital (A3) para assinar o arquivo",
                                                                                        X509SelectionFlag.SingleSelection,
@@ -59,7 +59,7 @@ namespace Eldanex.Validadores.Base.Comum
                                                                                        DateTime.Now,
                                                                                        true)
                 );
-                File.WriteAllBytes(CaminhoDoArquivoAssinado(caminhoArquivo), digitalizada);
+                File.WriteAllBytes(CaminhoDoArquivoAssinado(caminhoArquivo), assinatura);
                 this.CompactarArquivoAssinado(caminhoArquivo);
             }
             catch (CryptographicException ex)
@@ -109,15 +109,15 @@ namespace Eldanex.Validadores.Base.Comum
             {
                 ValidarRevogacao(certificado);
 
-                CmsSigner _assinar = new CmsSigner(
+                CmsSigner assinante = new CmsSigner(
                     SubjectIdentifierType.IssuerAndSerialNumber,
                     certificado
                 );
-                _assinar.SignedAttributes.Add(new Pkcs9SigningTime());
+                assinante.SignedAttributes.Add(new Pkcs9SigningTime());
 
                 try
                 {
-                    msgAssinada.ComputeSignature(_assinar, false);
+                    msgAssinada.ComputeSignature(assinante, false);
                 }
                 catch (CryptographicException ex)
                 {
@@ -194,15 +194,15 @@ namespace Eldanex.Validadores.Base.Comum
         }
         public void SelecionarX509()
         {
-            X509Store openStore = new X509Store();
-            openStore.Open(OpenFlags.OpenExistingOnly);
-            X509Certificate2Collection fcollection = openStore.Certificates;
+            X509Store loja = new X509Store();
+            loja.Open(OpenFlags.OpenExistingOnly);
+            X509Certificate2Collection colecaoCertificados = loja.Certificates;
 
-            X509Certificate2Collection scollection = fcollection.Find(X509FindType.FindByTimeValid, DateTime.Now, true);
-            X509Certificate2Collection sel = X509Certificate2UI.SelectFromCollection(scollection, "SYMELIX - e-CredRural - Validador/Transmissor", "Selecione seu certificado digital (A3) para assinar o arquivo", X509SelectionFlag.MultiSelection);
-            if (sel.Count > 0) X509 = sel[0];
+            X509Certificate2Collection colecaoCertificadosFiltrados = colecaoCertificados.Find(X509FindType.FindByTimeValid, DateTime.Now, true);
+            X509Certificate2Collection certificados = X509Certificate2UI.SelectFromCollection(colecaoCertificadosFiltrados, "SYMELIX - e-CredRural - Validador/Transmissor", "Selecione seu certificado digital (A3) para assinar o arquivo", X509SelectionFlag.MultiSelection);
+            if (certificados.Count > 0) X509 = certificados[0];
         }
-        private List<string> Validar(byte[] arqDbf)
+        private List<string> Validar(byte[] arquivo)
         {
             List<string> erroList = new List<string>();
 
@@ -212,7 +212,7 @@ namespace Eldanex.Validadores.Base.Comum
                 if (!ValidarDataExpiracao(X509))
                     erroList.Add("Certificado digital do usuário expirado. Consulte a autoridade certificadora. Impossível transmitir.");
 
-            if (arqDbf.Count() == 0)
+            if (arquivo.Count() == 0)
                 erroList.Add("Arquivo inválido.");
 
             return erroList;
@@ -327,10 +327,10 @@ namespace Eldanex.Validadores.Base.Comum
                         if (FimObjeto < 0) FimObjeto = texto.Length;
                         String conteudo = texto.Substring(IndiceObjeto, FimObjeto - IndiceObjeto);
                         List<byte> bytes = new List<byte>();
-                        string[] c = conteudo.Split(' ');
+                        string[] itens = conteudo.Split(' ');
                         for (int i = 10; i <= 20; i++)
                         {
-                            byte value = byte.Parse(c[i], System.Globalization.NumberStyles.HexNumber);
+                            byte value = byte.Parse(itens[i], System.Globalization.NumberStyles.HexNumber);
                             if ((value >= 0x30) && (value <= 0x39))
                             {
                                 bytes.Add(value);
