@@ -27,7 +27,7 @@ namespace Eldanex.BLL
             string[] registro = _line.Split('|');
             string pattern;
             Regex regex;
-            bool codIsExeeto = true;
+            bool codPaisValido = true;
 
 
             if (registro.Length != 14)
@@ -87,21 +87,21 @@ namespace Eldanex.BLL
             #endregion
 
             #region Validações para o campo COD_PAIS
-            codIsExeeto = true;
+            codPaisValido = true;
             if (registro[3].Trim() == "")
             {
-                codIsExeeto = false;
+                codPaisValido = false;
                 addErro(_nLine, String.Format(VALIDACAOOBRIGATORIEDADE, _nLine, "0150", "COD_PAIS"), "0150", "COD_PAIS");
             }
             else
             if (registro[3].Length != 5)
             {
-                codIsExeeto = false;
+                codPaisValido = false;
                 addErro(_nLine, String.Format(VALIDACAOTAMANHOCAMPO, _nLine, "0150", "COD_PAIS"), "0150", "COD_PAIS");
             }
             else if (!validarCodigoPais(registro[3]))
             {
-                codIsExeeto = false;
+                codPaisValido = false;
                 addErro(_nLine, String.Format(VALIDACAOCAMPO, _nLine, "0150", "COD_PAIS"), "0150", "COD_PAIS");
             }
             #endregion
@@ -126,7 +126,7 @@ namespace Eldanex.BLL
                 }
             }
             else
-            if (registro[4] != "" && codIsExeeto == true)
+            if (registro[4] != "" && codPaisValido == true)
             {
                 addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo CNPJ/CPF não deve ser preenchido.", "0150", "CNPJ/CPF");
             }
@@ -160,7 +160,7 @@ namespace Eldanex.BLL
                 }
             }
             else
-            if (registro[5] != "" && codIsExeeto == true)
+            if (registro[5] != "" && codPaisValido == true)
             {
                 addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo IE não deve ser preenchido.", "0150", "IE");
             }
@@ -186,7 +186,7 @@ namespace Eldanex.BLL
                 }
             }
             else
-            if (registro[6] != "" && codIsExeeto == true)
+            if (registro[6] != "" && codPaisValido == true)
             {
                 addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo UF não deve ser preenchido.", "0150", "UF");
             }
@@ -211,7 +211,7 @@ namespace Eldanex.BLL
                 }
             }
             else
-            if (registro[7] != "" && codIsExeeto == true)
+            if (registro[7] != "" && codPaisValido == true)
             {
                 addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo CEP não deve ser preenchido.", "0150", "CEP");
             }
@@ -227,7 +227,7 @@ namespace Eldanex.BLL
 
             }
             else
-            if (registro[8] != "" && codIsExeeto == true)
+            if (registro[8] != "" && codPaisValido == true)
             {
                 addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo END não deve ser preenchido.", "0150", "END");
             }
@@ -236,7 +236,7 @@ namespace Eldanex.BLL
             #region Validações para o campo NUM
             if (registro[3] != "01058") //Verificação se é BRASIL
             {
-                if (registro[9] != "" && codIsExeeto == true)
+                if (registro[9] != "" && codPaisValido == true)
                     addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo NUM não deve ser preenchido.", "0150", "NUM");
 
             }
@@ -245,7 +245,7 @@ namespace Eldanex.BLL
             #region Validações para o campo COMPL
             if (registro[3] != "01058") //Verificação se é BRASIL
             {
-                if (registro[10] != "" && codIsExeeto == true)
+                if (registro[10] != "" && codPaisValido == true)
                     addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo COMPL não deve ser preenchido.", "0150", "COMPL");
             }
             #endregion
@@ -253,7 +253,7 @@ namespace Eldanex.BLL
             #region Validações para o campo BAIRRO
             if (registro[3] != "01058") //Verificação se é BRASIL
             {
-                if (registro[11] != "" && codIsExeeto == true)
+                if (registro[11] != "" && codPaisValido == true)
                     addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo BAIRRO não deve ser preenchido.", "0150", "BAIRRO");
             }
             #endregion
@@ -277,7 +277,7 @@ namespace Eldanex.BLL
                 }
             }
             else
-            if (registro[12] != "" && codIsExeeto == true)
+            if (registro[12] != "" && codPaisValido == true)
             {
                 addErro(_nLine, "Linha " + _nLine + " - Registro 0150 - Código do País do Exterior. Campo COD_MUN não deve ser preenchido.", "0150", "COD_MUN");
             }

@@ -125,13 +125,13 @@ namespace Eldanex.BLL
                             Periodo0000 = reg0000Split[4];
 
                             DateTime dtEmissao = new DateTime(Convert.ToInt32(registro[2].Substring(4, 4)), Convert.ToInt32(registro[2].Substring(2, 2)), Convert.ToInt32(registro[2].Substring(0, 2)));
-                            DateTime dtPropriedade = DateTime.MinValue;
+                            DateTime dtPeriodo = DateTime.MinValue;
 
                             // Campo 03 - Verifica se o mês/ano da Data de Emissão é menor ou igual ao Periodo do Reg0000
                             if (validarDataMMYYYY(Periodo0000))
                             {
-                                dtPropriedade = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
-                                if (DateTime.Compare(new DateTime(dtEmissao.Year, dtEmissao.Month, 1), dtPropriedade) > 0)
+                                dtPeriodo = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
+                                if (DateTime.Compare(new DateTime(dtEmissao.Year, dtEmissao.Month, 1), dtPeriodo) > 0)
                                 {
                                     addErro(_nLine,
                                               string.Format(Constantes.VALIDACAOCAMPODESCRICAO,
@@ -307,23 +307,23 @@ namespace Eldanex.BLL
 
                             Periodo0000 = reg0000Split[4];
 
-                            DateTime dtPropriedade = DateTime.MinValue;
+                            DateTime dtPeriodo = DateTime.MinValue;
 
                             if (validarDataMMYYYY(Periodo0000))
                             {
-                                dtPropriedade = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
+                                dtPeriodo = new DateTime(int.Parse(Periodo0000.Substring(2, 4)), int.Parse(Periodo0000.Substring(0, 2)), 1);
 
-                                DateTime dtPropriedade2 = DateTime.MinValue;
+                                DateTime dtMesEntrada = DateTime.MinValue;
 
                                 if (validarDataDDMMYYYY(registro[7]))
                                 {
-                                    dtPropriedade2 = new DateTime(int.Parse(registro[7].Substring(4, 4)), int.Parse(registro[7].Substring(2, 2)), 1);
+                                    dtMesEntrada = new DateTime(int.Parse(registro[7].Substring(4, 4)), int.Parse(registro[7].Substring(2, 2)), 1);
                                 }
                                 if (!String.IsNullOrEmpty(registro[1]))
                                 {
                                     if (registro[1] == "0")
                                     {
-                                        if (dtPropriedade2.CompareTo(dtPropriedade) != 0)
+                                        if (dtMesEntrada.CompareTo(dtPeriodo) != 0)
                                         {
 
                                             addErro(_nLine,
@@ -334,7 +334,7 @@ namespace Eldanex.BLL
                                     }
                                     else if (registro[1] == "1")
                                     {
-                                        if (dtPropriedade2.CompareTo(dtPropriedade) != -1)
+                                        if (dtMesEntrada.CompareTo(dtPeriodo) != -1)
                                         {
                                             addErro(_nLine,
                                                       String.Format(Constantes.VALIDACAOCAMPODESCRICAO,

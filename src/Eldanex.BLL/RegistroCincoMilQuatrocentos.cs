@@ -55,11 +55,11 @@ namespace Eldanex.BLL
                             addErro(_nLine, string.Format(VALIDACAOCAMPO, _nLine, GlobalFields.TDReg5400, "DT_EMISSAO"), GlobalFields.TDReg5400, "DT_EMISSAO");
                         else
                         {
-                            var RegistroEFD = Registro0000.Split('|');
-                            if (!String.IsNullOrEmpty(RegistroEFD[4]))
-                               if (validarDataMMYYYY(RegistroEFD[4]))
+                            var reg0000Split = Registro0000.Split('|');
+                            if (!String.IsNullOrEmpty(reg0000Split[4]))
+                               if (validarDataMMYYYY(reg0000Split[4]))
                                {
-                                   periodoReg0000 = new DateTime(int.Parse(RegistroEFD[4].Substring(2, 4)), int.Parse(RegistroEFD[4].Substring(0, 2)), 1);
+                                   periodoReg0000 = new DateTime(int.Parse(reg0000Split[4].Substring(2, 4)), int.Parse(reg0000Split[4].Substring(0, 2)), 1);
                                    dtReg5400 = new DateTime(int.Parse(registro[1].Substring(4, 4)), int.Parse(registro[1].Substring(2, 2)), 1);
 
                                    if (DateTime.Compare(dtReg5400, periodoReg0000) > 0)
@@ -131,11 +131,11 @@ namespace Eldanex.BLL
                     else
                     {
 
-                        var RegistroEFD = Registro0000.Split('|');
-                        if (!String.IsNullOrEmpty(RegistroEFD[4]))
-                            if (validarDataMMYYYY(RegistroEFD[4]))
+                        var reg0000Split = Registro0000.Split('|');
+                        if (!String.IsNullOrEmpty(reg0000Split[4]))
+                            if (validarDataMMYYYY(reg0000Split[4]))
                             {
-                                periodoReg0000 = new DateTime(int.Parse(RegistroEFD[4].Substring(2, 4)), int.Parse(RegistroEFD[4].Substring(0, 2)), 1);
+                                periodoReg0000 = new DateTime(int.Parse(reg0000Split[4].Substring(2, 4)), int.Parse(reg0000Split[4].Substring(0, 2)), 1);
                                 dtReg5400 = new DateTime(int.Parse(registro[6].Substring(4, 4)), int.Parse(registro[6].Substring(2, 2)), 1);
 
                                 if (DateTime.Compare(dtReg5400, periodoReg0000) > 0)
@@ -151,9 +151,9 @@ namespace Eldanex.BLL
                         {
                             if (validarDataDDMMYYYY(registro[1]))
                             {
-                                DateTime d1 = new DateTime(int.Parse(registro[6].Substring(4, 4)), int.Parse(registro[6].Substring(2, 2)), int.Parse(registro[6].Substring(0, 2)));
-                                DateTime d2 = new DateTime(int.Parse(registro[1].Substring(4, 4)), int.Parse(registro[1].Substring(2, 2)), int.Parse(registro[1].Substring(0, 2)));
-                                if (DateTime.Compare(d1, d2) < 0)
+                                DateTime dtSaida = new DateTime(int.Parse(registro[6].Substring(4, 4)), int.Parse(registro[6].Substring(2, 2)), int.Parse(registro[6].Substring(0, 2)));
+                                DateTime dtEmissao = new DateTime(int.Parse(registro[1].Substring(4, 4)), int.Parse(registro[1].Substring(2, 2)), int.Parse(registro[1].Substring(0, 2)));
+                                if (DateTime.Compare(dtSaida, dtEmissao) < 0)
                                     addErro(_nLine,
                                     string.Format(VALIDACAOCAMPODESCRICAO,
                                                   _nLine,

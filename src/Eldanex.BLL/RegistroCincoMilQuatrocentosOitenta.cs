@@ -27,9 +27,9 @@ namespace Eldanex.BLL
                 }
                 else
                 {
-                    string YYYYMMDD = registro[1].Substring(0, 2) + '/' + registro[1].Substring(2, 2) + '/' + registro[1].Substring(4, 4);
+                    string DD_MM_YYYY = registro[1].Substring(0, 2) + '/' + registro[1].Substring(2, 2) + '/' + registro[1].Substring(4, 4);
                     DateTime processadorDeData;
-                    if (DateTime.TryParse(YYYYMMDD, out processadorDeData))
+                    if (DateTime.TryParse(DD_MM_YYYY, out processadorDeData))
                     {
                         DT_EMISSAO = processadorDeData;
                     }
@@ -48,9 +48,9 @@ namespace Eldanex.BLL
                 }
                 else
                 {
-                    string YYYYMMDD = registro[4].Substring(0, 2) + '/' + registro[4].Substring(2, 2) + '/' + registro[4].Substring(4, 4);
+                    string DD_MM_YYYY = registro[4].Substring(0, 2) + '/' + registro[4].Substring(2, 2) + '/' + registro[4].Substring(4, 4);
                     DateTime processadorDeData;
-                    if (DateTime.TryParse(YYYYMMDD, out processadorDeData))
+                    if (DateTime.TryParse(DD_MM_YYYY, out processadorDeData))
                     {
                         DT_S = processadorDeData;
                     }

@@ -1152,8 +1152,8 @@ namespace Eldanex.BLL
                     validadorRegistro = new RegistroCincoMilDuzentosVinte(ListaRegistro0300);
                     Contador5220++;
                     totalRegistros++;
-                    PropertyInfo property52201 = ValidadorRegistro.GetType().GetProperty("Registro5200");
-                    property52201.SetValue(ValidadorRegistro, Registro5200, null);
+                    PropertyInfo property5220 = ValidadorRegistro.GetType().GetProperty("Registro5200");
+                    property5220.SetValue(ValidadorRegistro, Registro5200, null);
                     break;
                 case "5240":
                     validadorRegistro = new RegistroCincoMilDuzentosQuarenta();
