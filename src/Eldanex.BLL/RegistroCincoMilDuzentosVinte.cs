@@ -36,7 +36,7 @@ namespace Eldanex.BLL
             var registro = _line.Split('|');
 
             if (registro.Length != 7)
-                addErro(_nLine, string.Format(VALIDACAONUMEROCAMPOS, _nLine, "5220"), GlobalFields.TDReg5220, null);
+                addErro(_nLine, string.Format(VALIDACAONUMEROCAMPOS, _nLine, GlobalFields.TDReg5220), GlobalFields.TDReg5220, null);
             else
             {
                 if (registro[1].Trim().Equals(""))

@@ -41,7 +41,7 @@ namespace Eldanex.BLL
             var registro = _line.Split('|');
 
             if (registro.Length != 11)
-                addErro(_nLine, string.Format(VALIDACAONUMEROCAMPOS, _nLine, "5400"), GlobalFields.TDReg5400, null);
+                addErro(_nLine, string.Format(VALIDACAONUMEROCAMPOS, _nLine, GlobalFields.TDReg5400), GlobalFields.TDReg5400, null);
             else
             {
                 if (registro[1].Trim().Equals(""))

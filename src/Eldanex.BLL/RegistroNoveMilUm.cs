@@ -22,7 +22,7 @@ namespace Eldanex.BLL
             var registro = _line.Split('|');
 
             if (registro.Length != 2)
-                addErro(_nLine, string.Format(VALIDACAONUMEROCAMPOS, _nLine, "9001"), GlobalFields.TD9001, null);
+                addErro(_nLine, string.Format(VALIDACAONUMEROCAMPOS, _nLine, GlobalFields.TD9001), GlobalFields.TD9001, null);
             else
             {
                 if (registro[1].Trim().Equals(""))
